@@ -2,6 +2,7 @@
 // WMI types its properties. Win32_NetworkAdapterConfiguration's methods write the line back.
 using System;
 using System.Collections.Specialized;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 
@@ -10,7 +11,7 @@ namespace System.Management
 	/// <summary>
 	/// Named properties, typed as WMI types them.
 	/// </summary>
-	public class ManagementBaseObject
+	public class ManagementBaseObject : Component
 	{
 		private OrderedDictionary _properties = new OrderedDictionary( StringComparer.OrdinalIgnoreCase );
 

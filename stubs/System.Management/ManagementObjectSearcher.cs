@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -14,7 +15,7 @@ namespace System.Management
 	/// Runs WQL on the state file: SELECT * FROM class [WHERE cond [AND cond]...], where cond is
 	/// Prop = 'v', Prop != 'v' or NOT Prop LIKE 'pattern'.
 	/// </summary>
-	public class ManagementObjectSearcher
+	public class ManagementObjectSearcher : Component
 	{
 		private static readonly Regex _select = new Regex( @"^\s*SELECT\s+\*\s+FROM\s+(\w+)(?:\s+WHERE\s+(.*?))?\s*$" ,
 													RegexOptions.IgnoreCase | RegexOptions.Singleline );
@@ -81,7 +82,7 @@ namespace System.Management
 	/// <summary>
 	/// The objects that a query found.
 	/// </summary>
-	public class ManagementObjectCollection : IEnumerable
+	public class ManagementObjectCollection : IEnumerable, IDisposable
 	{
 		private List<ManagementObject> _objects;
 
@@ -93,6 +94,11 @@ namespace System.Management
 		public IEnumerator GetEnumerator()
 		{
 			return _objects.GetEnumerator();
+		}
+
+		// Holds no handle: the objects are lines read from the file.
+		public void Dispose()
+		{
 		}
 	}
 }

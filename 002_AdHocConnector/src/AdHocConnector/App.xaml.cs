@@ -59,10 +59,11 @@ namespace AdHocConnector
         private void HandleAppDomainException(object sender, UnhandledExceptionEventArgs e)
         {
             // This event can be raised on any thread. The error window needs the UI thread, so the
-            // handler re-posts itself to the dispatcher.
+            // handler runs itself on the dispatcher and waits for it, because the runtime ends the
+            // process as soon as this handler returns.
             if (Dispatcher.CheckAccess() == false)
             {
-                Dispatcher.BeginInvoke(new Action<object, UnhandledExceptionEventArgs>(HandleAppDomainException), sender, e);
+                Dispatcher.Invoke(new Action<object, UnhandledExceptionEventArgs>(HandleAppDomainException), sender, e);
             }
             else
             {

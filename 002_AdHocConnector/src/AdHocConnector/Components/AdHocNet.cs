@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Net.NetworkInformation;
@@ -300,7 +301,7 @@ namespace AdHocConnector.Components
 											RedirectStandardOutput = true ,
 											RedirectStandardError = true ,
 											CreateNoWindow = true ,
-											StandardOutputEncoding = Encoding.GetEncoding( 437 ) ,
+											StandardOutputEncoding = Encoding.GetEncoding( CultureInfo.CurrentCulture.TextInfo.OEMCodePage ) ,
 										};
 			return info;
 		}

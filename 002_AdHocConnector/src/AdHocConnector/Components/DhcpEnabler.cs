@@ -102,7 +102,9 @@ namespace AdHocConnector.Components
 			// ＤＨＣＰの開始
 			bool result = Start();
 			// ＤＨＣＰからの正当なＩＰアドレスを取得できるか、または、タイムアウトするまで待つ
-			CheckIpAddressChanged();
+			// (起動に失敗したときは待たない)
+			if ( result )
+				CheckIpAddressChanged();
 
 			return result;
 		}

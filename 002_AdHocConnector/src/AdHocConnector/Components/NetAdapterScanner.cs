@@ -40,34 +40,40 @@ namespace AdHocConnector.Components
 			try
 			{
 				// 物理的アダプタの抽出
-				var searcher = new ManagementObjectSearcher(@"SELECT * FROM Win32_NetworkAdapter
+				using ( var searcher = new ManagementObjectSearcher(@"SELECT * FROM Win32_NetworkAdapter
 																			WHERE Manufacturer != 'Microsoft'
-																			AND NOT PNPDeviceID LIKE 'ROOT\\%'");
-				var physicalList = searcher.Get().Cast<ManagementObject>().ToList();
-				// 無線LANアダプタのリストを取得する
-				WlanAdapterInfo[] wlanList = GetWirelessAdapterID();
-
-				// アダプターから無線LANを抽出
-				foreach ( var physical in physicalList )
+																			AND NOT PNPDeviceID LIKE 'ROOT\\%'") )
+				using ( ManagementObjectCollection physicalObjects = searcher.Get() )
 				{
-					string guid = (string)physical["GUID"];
-					foreach ( WlanAdapterInfo wlanAdapter in wlanList )
+					var physicalList = physicalObjects.Cast<ManagementObject>().ToList();
+					// 無線LANアダプタのリストを取得する
+					WlanAdapterInfo[] wlanList = GetWirelessAdapterID();
+
+					// アダプターから無線LANを抽出
+					foreach ( var physical in physicalList )
 					{
-						// Joins WMI adapters with .NET interfaces by GUID; one that is wireless by
-						// .NET but absent from WMI is dropped.
-						if ( wlanAdapter.Guid == guid )
+						using ( physical )
 						{
-							Data.NetAdapterInfo info = new Data.NetAdapterInfo()
-														{
-															DHCPEnabled = wlanAdapter.DHCPEnabled,
-															Guid = wlanAdapter.Guid,
-															MACAddress = (string)physical["MACAddress"],
-															Name = (string)physical["Name"],
-															NetConnectionID = (string)physical["NetConnectionID"],
-															NetConnectionStatus = (ushort)physical["NetConnectionStatus"],
-															NetEnabled = (bool)physical["NetEnabled"]
-														};
-							adapterList.Add( info );
+							string guid = (string)physical["GUID"];
+							foreach ( WlanAdapterInfo wlanAdapter in wlanList )
+							{
+								// Joins WMI adapters with .NET interfaces by GUID; one that is wireless by
+								// .NET but absent from WMI is dropped.
+								if ( wlanAdapter.Guid == guid )
+								{
+									Data.NetAdapterInfo info = new Data.NetAdapterInfo()
+																{
+																	DHCPEnabled = wlanAdapter.DHCPEnabled,
+																	Guid = wlanAdapter.Guid,
+																	MACAddress = (string)physical["MACAddress"],
+																	Name = (string)physical["Name"],
+																	NetConnectionID = (string)physical["NetConnectionID"],
+																	NetConnectionStatus = (ushort)physical["NetConnectionStatus"],
+																	NetEnabled = (bool)physical["NetEnabled"]
+																};
+									adapterList.Add( info );
+								}
+							}
 						}
 					}
 				}

@@ -44,8 +44,9 @@ namespace AdHocConnector.ViewModel
         private bool _connected = false;
         private bool _progressIndeterminate = false;
         /// <summary>
-        /// Blocks both connect and disconnect while a connect is running. Set on the UI thread in
-        /// Connect and cleared in CompleteConnect on a worker thread.
+        /// Blocks both connect and disconnect while a connect or a disconnect is running. Set on the
+        /// UI thread in Connect and Disconnect and cleared in CompleteConnect and DisconnectDone on
+        /// a worker thread.
         /// </summary>
         private bool _connectInProgress = false;
         private string _statusText = null;
@@ -162,7 +163,7 @@ namespace AdHocConnector.ViewModel
                 if (_disconnectCmd == null)
                 {
                     // Disconnect is disabled during a connect so that it cannot start before the
-                    // DHCP step has finished.
+                    // DHCP step has finished, and during a disconnect so that it cannot run twice.
                     _disconnectCmd = new RelayCommand(() => Disconnect(), () => _connected && !_connectInProgress);
                 }
                 return _disconnectCmd;
@@ -397,6 +398,7 @@ namespace AdHocConnector.ViewModel
                 ShowError(_res.GetString("errNoWlanSelected"));
                 return;
             }
+            _connectInProgress = true;
             ProgressIndeterminate = true;
 
             Func<bool> connect = new Func<bool>(_adHocNet.Disconnect);
@@ -420,6 +422,7 @@ namespace AdHocConnector.ViewModel
 
             ProgressIndeterminate = false;
             _connected = false;
+            _connectInProgress = false;
             StatusTxt = _res.GetString("statusTxtNotConnected");
 
             // A rescan picks up the adapter's changed DHCP state. Assigning a new array resets the
