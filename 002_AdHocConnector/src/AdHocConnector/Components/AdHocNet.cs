@@ -381,8 +381,7 @@ namespace AdHocConnector.Components
 					// NetConnectionStatus 2 is the Win32_NetworkAdapter value for Connected; any
 					// other status counts as not connected.
 					ushort status = (ushort)adapters[0]["NetConnectionStatus"];
-					bool connectd = ( status == 2 );
-					return connectd;
+					return ( status == 2 );
 				 }
 				// アダプターが見つからない
 				else

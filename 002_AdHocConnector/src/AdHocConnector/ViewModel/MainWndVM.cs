@@ -294,10 +294,10 @@ namespace AdHocConnector.ViewModel
                     enabler.DhcpEnablerPath = Settings.Default.DhcpEnablerPath;
                     enabler.CheckNewIpCount = Settings.Default.CheckNewIpCount;
 
-                    Func<bool> connect = new Func<bool>(enabler.StartEx);
+                    Func<bool> startEnabler = new Func<bool>(enabler.StartEx);
                     // The enabler is passed as the async state so that EnableDHCPDone can read its
                     // Error after it finishes.
-                    connect.BeginInvoke(EnableDHCPDone, enabler);
+                    startEnabler.BeginInvoke(EnableDHCPDone, enabler);
                 }
                 else
                 {
@@ -401,8 +401,8 @@ namespace AdHocConnector.ViewModel
             _connectInProgress = true;
             ProgressIndeterminate = true;
 
-            Func<bool> connect = new Func<bool>(_adHocNet.Disconnect);
-            connect.BeginInvoke(DisconnectDone, null);
+            Func<bool> disconnect = new Func<bool>(_adHocNet.Disconnect);
+            disconnect.BeginInvoke(DisconnectDone, null);
         }
         /// <summary>
         /// Callback called on disconnect done

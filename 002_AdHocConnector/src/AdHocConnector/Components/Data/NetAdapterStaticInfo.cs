@@ -53,7 +53,7 @@ namespace AdHocConnector.Components.Data
 				throw new InvalidOperationException( "Dhcp enabled on NetworkInterface" );
 
 			// Addresses and gateways are captured once here and not refreshed later.
-			_addrList = IpV4Addr( netInterface );
+			_addrList = IpV4AddrList( netInterface );
 			_gatewayAddrList = Gateways( netInterface );
 		}
 
@@ -97,7 +97,7 @@ namespace AdHocConnector.Components.Data
 		/// </summary>
 		/// <param name="netInterface"></param>
 		/// <returns></returns>
-		private IpV4Addr[] IpV4Addr( NetworkInterface netInterface )
+		private IpV4Addr[] IpV4AddrList( NetworkInterface netInterface )
 		{
 			if ( netInterface == null )
 				throw new ArgumentNullException( "netInterface" );
