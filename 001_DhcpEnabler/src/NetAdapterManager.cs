@@ -47,12 +47,9 @@ namespace DhcpEnabler
 				if (adapter == null)
 					return 1000u;
 
-				ManagementBaseObject outParams = null;
+				ManagementBaseObject outParams = adapter.InvokeMethod("EnableDHCP", null, null);
 
-				outParams = adapter.InvokeMethod("EnableDHCP", null, null);
-				uint res = (uint)outParams["returnValue"];
-
-				return res;
+				return (uint)outParams["returnValue"];
 			}
 			catch (Exception)
 			{
@@ -80,17 +77,15 @@ namespace DhcpEnabler
 				if (adapter == null)
 					return 1000u;
 
-				ManagementBaseObject outParams;
 				ManagementBaseObject inParams = adapter.GetMethodParameters("EnableStatic");
 				
 				inParams["IPAddress"] = ipAddress;
 				inParams["SubnetMask"] = subnetMask;
 
-				outParams = adapter.InvokeMethod("EnableStatic", 
+				ManagementBaseObject outParams = adapter.InvokeMethod("EnableStatic", 
 					inParams, null);
 
-				uint res = (uint)outParams["returnValue"];
-				return res;
+				return (uint)outParams["returnValue"];
 			}
 			catch (Exception)
 			{
@@ -112,7 +107,6 @@ namespace DhcpEnabler
 				if (adapter == null)
 					return 1000u;
 
-				ManagementBaseObject outParams;
 				ManagementBaseObject inParams = adapter.GetMethodParameters("SetGateways");
 
 				inParams["DefaultIPGateway"] = gateway;
@@ -123,11 +117,10 @@ namespace DhcpEnabler
 
 				inParams["GatewayCostMetric"] = gatewaySpeed;
 
-				outParams = adapter.InvokeMethod("SetGateways", 
+				ManagementBaseObject outParams = adapter.InvokeMethod("SetGateways", 
 					inParams, null);
 
-				uint res = (uint)outParams["returnValue"];
-				return res;
+				return (uint)outParams["returnValue"];
 			}
 			catch (Exception)
 			{

@@ -44,7 +44,7 @@ namespace DhcpEnabler
 
 				errCode = SetIp(_guid, _ipList, _maskList);
 				if (errCode != 0)
-					return errCode += 4000;
+					return errCode + 4000;
 
 				if (errCode == 0 && args.Length == 3)
 					return errCode;

@@ -117,7 +117,7 @@ namespace AdHocConnector.Components
 					// No sleep after the last check, so failure is reported as soon as the final
 					// check fails.
 					if ( i < CheckConnectionCount - 1 )
-						System.Threading.Thread.Sleep( CheckIntervalSec * 1000 );
+						Thread.Sleep( CheckIntervalSec * 1000 );
 				}
 
 			}
@@ -207,8 +207,7 @@ namespace AdHocConnector.Components
 				throw new ArgumentNullException( "netInfo" );
 			// An empty SSID matches any text, since IndexOf("") returns 0; a null SSID throws
 			// ArgumentNullException.
-			int i = netInfo.IndexOf( SSID );
-			return ( i > -1 );
+			return ( netInfo.IndexOf( SSID ) > -1 );
 		}
 
 		/// <summary>
@@ -293,7 +292,7 @@ namespace AdHocConnector.Components
 		{
 			if ( arguments == null )
 				throw new ArgumentNullException();
-			ProcessStartInfo info = new ProcessStartInfo()
+			return new ProcessStartInfo()
 										{
 											FileName = "netsh.exe" ,
 											Arguments = arguments,
@@ -303,7 +302,6 @@ namespace AdHocConnector.Components
 											CreateNoWindow = true ,
 											StandardOutputEncoding = Encoding.GetEncoding( CultureInfo.CurrentCulture.TextInfo.OEMCodePage ) ,
 										};
-			return info;
 		}
 
 		/// <summary>

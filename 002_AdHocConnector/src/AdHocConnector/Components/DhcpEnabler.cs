@@ -122,7 +122,7 @@ namespace AdHocConnector.Components
 				// drop also ends the wait.
 				if ( now != _oldIpAddress )
 					return true;
-				System.Threading.Thread.Sleep( 1000 );
+				Thread.Sleep( 1000 );
 			}
 			return false;
 		}

@@ -27,15 +27,15 @@ namespace AdHocConnector.ViewModel
     {
         //===================================================
         //private members
-        private AdHocConnector.Components.NetAdapterScanner scanner = new NetAdapterScanner();
+        private NetAdapterScanner scanner = new NetAdapterScanner();
         // Commands
         private ICommand _connectCmd;
         private ICommand _disconnectCmd;
         private ICommand _infoCmd;
         // AdHoc
         private AdHocNet _adHocNet;
-        private AdHocConnector.Components.Data.NetAdapterInfo _curAdapter;
-        private AdHocConnector.Components.Data.NetAdapterStaticInfo _adapterStaticInfo;
+        private NetAdapterInfo _curAdapter;
+        private NetAdapterStaticInfo _adapterStaticInfo;
         private NetAdapterInfo[] _wlanAdapterInfo = new NetAdapterInfo[0];
         /// <summary>
         /// Written by the worker callbacks and read by the command CanExecute checks on the UI
@@ -202,8 +202,7 @@ namespace AdHocConnector.ViewModel
                 // the item the bound list has made current. It is null when the list is empty or
                 // nothing is selected.
                 ICollectionView view = CollectionViewSource.GetDefaultView(WlanAdapterInfo);
-                NetAdapterInfo curAdapter = (NetAdapterInfo)view.CurrentItem;
-                return curAdapter;
+                return (NetAdapterInfo)view.CurrentItem;
             }
         }
         #region private

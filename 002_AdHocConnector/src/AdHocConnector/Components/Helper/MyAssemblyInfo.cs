@@ -74,8 +74,7 @@ namespace AdHocConnector.Components.Helper
         /// <returns></returns>
         public static string ExecutionPath()
         {
-            string path = Path.GetDirectoryName(Application.ResourceAssembly.Location);
-            return path;
+            return Path.GetDirectoryName(Application.ResourceAssembly.Location);
         }
         #endregion public
     }
